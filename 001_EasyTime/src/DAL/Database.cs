@@ -506,9 +506,8 @@ namespace EasyTime.DAL
                     cmd.CommandText = SQLInsertNewPeriod;
                     cmd.CommandType = CommandType.Text;
                     cmd.Connection = connection;
-                    // dateStarted is bound as a DateTime, not as Ticks as everywhere else, so its
-                    // stored format depends on how the provider converts DateTime values.
-                    cmd.Parameters.AddWithValue("@dateStarted", dateStarted);
+                    // dateStarted is bound as Ticks, as everywhere else, so the queries can compare it.
+                    cmd.Parameters.AddWithValue("@dateStarted", dateStarted.Ticks);
                     cmd.Parameters.AddWithValue("@userName", userName);
                     connection.Open();
                     cmd.ExecuteNonQuery();

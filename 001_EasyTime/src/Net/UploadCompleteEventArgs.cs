@@ -1,0 +1,11 @@
+using System;
+
+namespace EasyTime.Net
+{
+    /// <summary>
+    /// Named by the delegates in DownloadEvenHandlers.cs; nothing raises it yet.
+    /// </summary>
+    class UploadCompleteEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using EasyTime.DAL;
+using EasyTime.UI.Controls;
+
+namespace EasyTime.UI {
+	/// <summary>
+	/// The main window: the chosen report of the current user for a period.
+	/// </summary>
+	internal class ReportForm : Form {
+		private const int REPORT_ENTRIES = 0;
+		private const int REPORT_TOTALS = 1;
+		private const int REPORT_PERIODS = 2;
+
+		private Database db = new Database(Utils.ConnectionString);
+
+		private ThemedHeaderPanel header;
+		private DateTimePicker dateFrom;
+		private DateTimePicker dateTo;
+		private NumericUpDown minimumDuration;
+		private ComboBox durationUnit;
+		private ComboBox reportType;
+		private DataGridView grid;
+		private Label totalLabel;
+
+		public ReportForm(ReadOnlyCollection<string> args) {
+			InitializeComponent();
+		}
+
+		private void InitializeComponent() {
+			Text = Application.ProductName;
+			ClientSize = new Size(900, 560);
+
+			header = new ThemedHeaderPanel();
+			header.AreaStyle = ThemedHeaderPanelAreaStyle.Large;
+			header.CaptionText = "Journal of " + Environment.UserName;
+			header.Dock = DockStyle.Top;
+
+			dateFrom = new DateTimePicker();
+			dateFrom.Format = DateTimePickerFormat.Short;
+			dateFrom.Width = 110;
+			dateTo = new DateTimePicker();
+			dateTo.Format = DateTimePickerFormat.Short;
+			dateTo.Width = 110;
+
+			minimumDuration = new NumericUpDown();
+			minimumDuration.Width = 80;
+			minimumDuration.Maximum = int.MaxValue;
+			durationUnit = new ComboBox();
+			durationUnit.DropDownStyle = ComboBoxStyle.DropDownList;
+			durationUnit.Items.AddRange(new object[] { "seconds", "percent" });
+			durationUnit.SelectedIndex = 0;
+
+			reportType = new ComboBox();
+			reportType.DropDownStyle = ComboBoxStyle.DropDownList;
+			reportType.Width = 170;
+			reportType.Items.AddRange(new object[] { "Journal entries", "Totals by application", "Active periods" });
+			reportType.SelectedIndex = REPORT_ENTRIES;
+
+			Button showButton = new Button();
+			showButton.Text = "Show";
+			showButton.Click += delegate { ShowReport(); };
+
+			FlowLayoutPanel filterPanel = new FlowLayoutPanel();
+			filterPanel.Dock = DockStyle.Top;
+			filterPanel.AutoSize = true;
+			filterPanel.Controls.AddRange(new Control[] {
+				NewLabel("From"), dateFrom, NewLabel("To"), dateTo,
+				NewLabel("Minimum duration"), minimumDuration, durationUnit, reportType, showButton });
+
+			grid = new DataGridView();
+			grid.Dock = DockStyle.Fill;
+			grid.ReadOnly = true;
+			grid.AllowUserToAddRows = false;
+			grid.AllowUserToDeleteRows = false;
+			grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+			grid.MultiSelect = true;
+			grid.CellFormatting += Grid_CellFormatting;
+
+			totalLabel = NewLabel("");
+			totalLabel.Dock = DockStyle.Bottom;
+
+			// Docked from the last added to the first: header, filters, total, then the grid fills the rest.
+			Controls.Add(grid);
+			Controls.Add(totalLabel);
+			Controls.Add(filterPanel);
+			Controls.Add(header);
+
+			Load += delegate { ShowReport(); };
+		}
+
+		private static Label NewLabel(string text) {
+			Label label = new Label();
+			label.Text = text;
+			label.AutoSize = true;
+			label.Padding = new Padding(0, 6, 0, 0);
+			return label;
+		}
+
+		/// <summary>
+		/// Shows the chosen report from the start of the first day to the end of the last. A
+		/// period with no entries gives no table, and then an empty report.
+		/// </summary>
+		private void ShowReport() {
+			DateTime from = dateFrom.Value.Date;
+			DateTime to = dateTo.Value.Date.AddDays(1).AddTicks(-1);
+			bool minDurationIsPercent = durationUnit.SelectedIndex == 1;
+			int totalTimeInSeconds = 0;
+			DataTable table;
+
+			switch (reportType.SelectedIndex) {
+				case REPORT_TOTALS:
+					table = db.GetTotalsForPeriod(from, to, (int)minimumDuration.Value, minDurationIsPercent, Environment.UserName, out totalTimeInSeconds);
+					break;
+				case REPORT_PERIODS:
+					table = db.GetActivePeriods(from, to, Environment.UserName);
+					foreach (DataRow row in table.Rows) {
+						totalTimeInSeconds += Utils.TimeSpanToSeconds(new TimeSpan(Convert.ToInt64(row["date_ended"]) - Convert.ToInt64(row["date_started"])));
+					}
+					break;
+				default:
+					table = db.GetEntriesForPeriod(from, to, (int)minimumDuration.Value, minDurationIsPercent, Environment.UserName, out totalTimeInSeconds);
+					break;
+			}
+
+			grid.DataSource = table;
+			grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+			totalLabel.Text = "Total time: " + TimeSpan.FromSeconds(totalTimeInSeconds);
+		}
+
+		/// <summary>
+		/// Shows the tick columns as dates or durations, and the duration in seconds as a duration.
+		/// </summary>
+		private void Grid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e) {
+			if (!(e.Value is long)) {
+				return;
+			}
+
+			long value = (long)e.Value;
+			switch (grid.Columns[e.ColumnIndex].DataPropertyName) {
+				case "date_started":
+				case "date_ended":
+					e.Value = new DateTime(value).ToString();
+					break;
+				case "total_time":
+					e.Value = new TimeSpan(value).ToString();
+					break;
+				case "duration":
+					e.Value = TimeSpan.FromSeconds(value).ToString();
+					break;
+				default:
+					return;
+			}
+			e.FormattingApplied = true;
+		}
+	}
+}
