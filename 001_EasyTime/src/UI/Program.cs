@@ -23,6 +23,7 @@ namespace EasyTime.UI {
 	}
 	
 	internal class PCJournalApplication : WindowsFormsApplicationBase {
+		private Recorder recorder;
 
 		/// <summary>
 		/// The log folder under common application data is created before the listener opens the
@@ -52,6 +53,13 @@ namespace EasyTime.UI {
 		protected override void OnCreateMainForm() {
 			// Only the first instance's command-line arguments reach the report form.
 			MainForm = new ReportForm(CommandLineArgs);
+			recorder = new Recorder(Utils.ConnectionString);
+			recorder.Start();
+		}
+
+		protected override void OnShutdown() {
+			recorder.Stop();
+			base.OnShutdown();
 		}
 
 		void PCJournalApplication_StartupNextInstance(object sender, StartupNextInstanceEventArgs eventArgs) {
