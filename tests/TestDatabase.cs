@@ -27,17 +27,7 @@ namespace EasyTime.Tests
                 "@ended", started.AddSeconds(seconds).Ticks, "@user", user);
         }
 
-        public static object Scalar(string connectionString, string sql)
-        {
-            using (SQLiteConnection connection = new SQLiteConnection(connectionString))
-            using (SQLiteCommand cmd = new SQLiteCommand(sql, connection))
-            {
-                connection.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
-        public static void Execute(string connectionString, string sql, params object[] parameters)
+        public static object Scalar(string connectionString, string sql, params object[] parameters)
         {
             using (SQLiteConnection connection = new SQLiteConnection(connectionString))
             using (SQLiteCommand cmd = new SQLiteCommand(sql, connection))
@@ -47,8 +37,13 @@ namespace EasyTime.Tests
                     cmd.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
                 }
                 connection.Open();
-                cmd.ExecuteNonQuery();
+                return cmd.ExecuteScalar();
             }
+        }
+
+        public static void Execute(string connectionString, string sql, params object[] parameters)
+        {
+            Scalar(connectionString, sql, parameters);
         }
     }
 }

@@ -60,9 +60,9 @@ namespace EasyTime
                 // Column 0 must hold the journal entry id as text that parses as an int. Otherwise
                 // int.Parse throws a FormatException partway through the selection.
                 db.AssignTagToJournalEntry(tag.Id, int.Parse(rowView[0].ToString()));
-                // Column 6 of the bound view holds the tag label. It is updated in memory so the
+                // Column 5 of the bound view holds the tag label. It is updated in memory so the
                 // grid shows the change without reloading.
-                rowView[6] = tag.Label;
+                rowView[5] = tag.Label;
             }
         }
 
@@ -78,12 +78,12 @@ namespace EasyTime
             {
                 rowView = (DataRowView)item.DataBoundItem;
                 //Get the Tag for the specified row and if it's empty, there is no need to clear it
-                if (rowView[6] != null && rowView[6].ToString().Length > 0)
+                if (rowView[5] != null && rowView[5].ToString().Length > 0)
                 {
                     db.ClearTagOnJournalEntry(int.Parse(rowView[0].ToString()));
                     // Setting the column to null stores DBNull in the bound row, which the length
                     // check above then treats as untagged.
-                    rowView[6] = null;
+                    rowView[5] = null;
                 }
             }
         }

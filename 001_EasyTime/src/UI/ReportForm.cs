@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Drawing;
@@ -16,6 +17,8 @@ namespace EasyTime.UI {
 		private const int REPORT_PERIODS = 2;
 
 		private Database db = new Database(Utils.ConnectionString);
+		private TagsController tagsController = new TagsController(Utils.ConnectionString);
+		private List<Tag> tags;
 
 		private ThemedHeaderPanel header;
 		private DateTimePicker dateFrom;
@@ -23,6 +26,7 @@ namespace EasyTime.UI {
 		private NumericUpDown minimumDuration;
 		private ComboBox durationUnit;
 		private ComboBox reportType;
+		private ComboBox tagBox;
 		private DataGridView grid;
 		private Label totalLabel;
 
@@ -60,16 +64,19 @@ namespace EasyTime.UI {
 			reportType.Items.AddRange(new object[] { "Journal entries", "Totals by application", "Active periods" });
 			reportType.SelectedIndex = REPORT_ENTRIES;
 
-			Button showButton = new Button();
-			showButton.Text = "Show";
-			showButton.Click += delegate { ShowReport(); };
-
-			FlowLayoutPanel filterPanel = new FlowLayoutPanel();
-			filterPanel.Dock = DockStyle.Top;
-			filterPanel.AutoSize = true;
-			filterPanel.Controls.AddRange(new Control[] {
+			FlowLayoutPanel filterPanel = NewPanel(
 				NewLabel("From"), dateFrom, NewLabel("To"), dateTo,
-				NewLabel("Minimum duration"), minimumDuration, durationUnit, reportType, showButton });
+				NewLabel("Minimum duration"), minimumDuration, durationUnit, reportType,
+				NewButton("Show", delegate { ShowReport(); }));
+
+			tagBox = new ComboBox();
+			tagBox.DisplayMember = "Label";
+			tagBox.Width = 150;
+			FlowLayoutPanel commandPanel = NewPanel(
+				NewLabel("Tag"), tagBox,
+				NewButton("Assign", delegate { AssignTag(); }),
+				NewButton("Clear", delegate { ClearTag(); }),
+				NewButton("Delete", delegate { DeleteTag(); }));
 
 			grid = new DataGridView();
 			grid.Dock = DockStyle.Fill;
@@ -83,13 +90,33 @@ namespace EasyTime.UI {
 			totalLabel = NewLabel("");
 			totalLabel.Dock = DockStyle.Bottom;
 
-			// Docked from the last added to the first: header, filters, total, then the grid fills the rest.
+			// Docked from the last added to the first: header, filters, commands, total, then the
+			// grid fills the rest.
 			Controls.Add(grid);
 			Controls.Add(totalLabel);
+			Controls.Add(commandPanel);
 			Controls.Add(filterPanel);
 			Controls.Add(header);
 
-			Load += delegate { ShowReport(); };
+			Load += delegate {
+				LoadTags();
+				ShowReport();
+			};
+		}
+
+		private static FlowLayoutPanel NewPanel(params Control[] controls) {
+			FlowLayoutPanel panel = new FlowLayoutPanel();
+			panel.Dock = DockStyle.Top;
+			panel.AutoSize = true;
+			panel.Controls.AddRange(controls);
+			return panel;
+		}
+
+		private static Button NewButton(string text, EventHandler click) {
+			Button button = new Button();
+			button.Text = text;
+			button.Click += click;
+			return button;
 		}
 
 		private static Label NewLabel(string text) {
@@ -155,6 +182,57 @@ namespace EasyTime.UI {
 					return;
 			}
 			e.FormattingApplied = true;
+		}
+
+		private void LoadTags() {
+			tags = tagsController.GetTagsForUser(Environment.UserName);
+			tagBox.Items.Clear();
+			tagBox.Items.AddRange(tags.ToArray());
+		}
+
+		/// <summary>
+		/// Puts the typed or chosen tag on the selected journal entries; a label not in the list
+		/// becomes a new tag.
+		/// </summary>
+		private void AssignTag() {
+			string label = tagBox.Text.Trim();
+			if (label.Length == 0 || !grid.Columns.Contains("tag")) {
+				return;
+			}
+
+			Tag tag = new Tag(int.MinValue, label);
+			if (tagsController.TagExists(label, tags)) {
+				tag = tags.Find(delegate(Tag item) { return item.Label == label; });
+			}
+			tagsController.AssignTagToRows(tag, grid.SelectedRows);
+			grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+			LoadTags();
+		}
+
+		private void ClearTag() {
+			if (grid.Columns.Contains("tag")) {
+				tagsController.ClearTagForRows(grid.SelectedRows);
+				LoadTags();
+			}
+		}
+
+		/// <summary>
+		/// Deletes the chosen tag, after asking, and shows the report without it.
+		/// </summary>
+		private void DeleteTag() {
+			Tag tag = tagBox.SelectedItem as Tag;
+			if (tag == null) {
+				return;
+			}
+
+			int count = db.GetJournalEntriesIdsForTag(tag.Id).Count;
+			string question = string.Format("Delete the tag \"{0}\"? {1} entries carry it.", tag.Label, count);
+			if (MessageBox.Show(this, question, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) {
+				tagsController.DeleteTag(tag.Id);
+				tagBox.Text = "";
+				LoadTags();
+				ShowReport();
+			}
 		}
 	}
 }
