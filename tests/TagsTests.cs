@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using EasyTime.DAL;
 using Xunit;
 
 namespace EasyTime.Tests
@@ -9,7 +8,7 @@ namespace EasyTime.Tests
     {
         readonly string connectionString = TestDatabase.Create();
         readonly TagsController controller;
-        readonly DataGridView grid = new DataGridView();
+        readonly DataGridView grid;
 
         /// <summary>
         /// Three entries, the newest first, in a grid bound to the journal entries report.
@@ -21,9 +20,7 @@ namespace EasyTime.Tests
             {
                 TestDatabase.AddEntry(connectionString, "/usr/bin/xterm", "entry " + i, DateTime.Today.AddHours(9 + i), 60);
             }
-            int total;
-            grid.BindingContext = new BindingContext();
-            grid.DataSource = new Database(connectionString).GetEntriesForPeriod(DateTime.Today, DateTime.Today.AddDays(1), 0, false, TestDatabase.User, out total);
+            grid = TestDatabase.EntriesGrid(connectionString);
         }
 
         DataGridViewSelectedRowCollection Select(params int[] rows)

@@ -1,6 +1,8 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Windows.Forms;
+using EasyTime.DAL;
 
 namespace EasyTime.Tests
 {
@@ -25,6 +27,18 @@ namespace EasyTime.Tests
                 "insert into JournalEntries (image_name, window_caption, date_started, date_ended, period_id, [user]) values (@image, @caption, @started, @ended, 1, @user)",
                 "@image", imageName, "@caption", caption, "@started", started.Ticks,
                 "@ended", started.AddSeconds(seconds).Ticks, "@user", user);
+        }
+
+        /// <summary>
+        /// A grid bound to today's journal entries report, the newest entry first.
+        /// </summary>
+        public static DataGridView EntriesGrid(string connectionString)
+        {
+            int total;
+            DataGridView grid = new DataGridView();
+            grid.BindingContext = new BindingContext();
+            grid.DataSource = new Database(connectionString).GetEntriesForPeriod(DateTime.Today, DateTime.Today.AddDays(1), 0, false, User, out total);
+            return grid;
         }
 
         public static object Scalar(string connectionString, string sql, params object[] parameters)

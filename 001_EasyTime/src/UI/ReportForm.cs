@@ -27,6 +27,7 @@ namespace EasyTime.UI {
 		private ComboBox durationUnit;
 		private ComboBox reportType;
 		private ComboBox tagBox;
+		private CheckBox onlySelected;
 		private DataGridView grid;
 		private Label totalLabel;
 
@@ -72,11 +73,15 @@ namespace EasyTime.UI {
 			tagBox = new ComboBox();
 			tagBox.DisplayMember = "Label";
 			tagBox.Width = 150;
+			onlySelected = new CheckBox();
+			onlySelected.Text = "Only selected records";
+			onlySelected.AutoSize = true;
 			FlowLayoutPanel commandPanel = NewPanel(
 				NewLabel("Tag"), tagBox,
 				NewButton("Assign", delegate { AssignTag(); }),
 				NewButton("Clear", delegate { ClearTag(); }),
-				NewButton("Delete", delegate { DeleteTag(); }));
+				NewButton("Delete", delegate { DeleteTag(); }),
+				NewButton("Export", delegate { Export(); }), onlySelected);
 
 			grid = new DataGridView();
 			grid.Dock = DockStyle.Fill;
@@ -173,7 +178,7 @@ namespace EasyTime.UI {
 					e.Value = new DateTime(value).ToString();
 					break;
 				case "total_time":
-					e.Value = new TimeSpan(value).ToString();
+					e.Value = TimeSpan.FromSeconds(Utils.TimeSpanToSeconds(new TimeSpan(value))).ToString();
 					break;
 				case "duration":
 					e.Value = TimeSpan.FromSeconds(value).ToString();
@@ -182,6 +187,21 @@ namespace EasyTime.UI {
 					return;
 			}
 			e.FormattingApplied = true;
+		}
+
+		/// <summary>
+		/// Exports the report shown to the file and type chosen in the dialog.
+		/// </summary>
+		private void Export() {
+			using (SaveFileDialog dialog = new SaveFileDialog()) {
+				dialog.Filter = "CSV files (*.csv)|*.csv|HTML files (*.html)|*.html";
+				if (dialog.ShowDialog(this) == DialogResult.OK) {
+					ExportOptions options = new ExportOptions();
+					options.ExportOnlySelectedRecords = onlySelected.Checked;
+					// The filter's index counts from 1, FileExtensions from 0, in the same order.
+					ReportExporter.Export(grid, dialog.FileName, (FileExtensions)(dialog.FilterIndex - 1), options);
+				}
+			}
 		}
 
 		private void LoadTags() {
