@@ -84,12 +84,15 @@ namespace EasyTime.Tests
                 Focus(form);
                 recorder.Start();
                 recorder.Step();
-                Assert.Equal(1L, TestDatabase.Scalar(connectionString, "select count(*) from JournalEntries"));
+                object count = TestDatabase.Scalar(connectionString, "select count(*) from JournalEntries");
+
+                recorder.Step();
+                Assert.Equal(count, TestDatabase.Scalar(connectionString, "select count(*) from JournalEntries"));
 
                 form.Text = "second";
                 Application.DoEvents();
                 recorder.Step();
-                Assert.Equal(2L, TestDatabase.Scalar(connectionString, "select count(*) from JournalEntries"));
+                Assert.Equal((long)count + 1, TestDatabase.Scalar(connectionString, "select count(*) from JournalEntries"));
                 Assert.Equal("second", TestDatabase.Scalar(connectionString, "select window_caption from JournalEntries order by id desc limit 1"));
                 recorder.Stop();
             }

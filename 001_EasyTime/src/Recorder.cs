@@ -74,7 +74,8 @@ namespace EasyTime
                 imageName = Constants.KEY_PC_INACTIVE;
                 caption = Constants.VALUE_SCRSVR_ACTIVE;
             }
-            else if (Win32.GetLastInputInfo(ref lastInput) && (uint)Environment.TickCount - lastInput.dwTime >= IDLE_MINUTES * 60 * 1000)
+            // Signed, so that a last input a few milliseconds ahead of the tick count is no idle time.
+            else if (Win32.GetLastInputInfo(ref lastInput) && Environment.TickCount - (int)lastInput.dwTime >= IDLE_MINUTES * 60 * 1000)
             {
                 imageName = Constants.KEY_PC_INACTIVE;
                 caption = Constants.VALUE_PC_INACTIVE;
