@@ -77,5 +77,21 @@ namespace EasyTime.Tests
             Assert.Throws<ArgumentException>(() => db.GetTotalsForPeriod(DateTime.Today, Tomorrow, 0, false, "", out total));
             Assert.Throws<ArgumentException>(() => db.GetActivePeriods(DateTime.Today, Tomorrow, ""));
         }
+
+        [Fact]
+        public void DeleteOldEntriesKeepsWhatIsNewerThanTheDaysGiven()
+        {
+            string connectionString = TestDatabase.Create();
+            TestDatabase.AddEntry(connectionString, "/usr/bin/xterm", "old", DateTime.Today.AddDays(-40), 60);
+            TestDatabase.AddEntry(connectionString, "/usr/bin/xterm", "newer", DateTime.Today.AddDays(-10), 60);
+            Database db = new Database(connectionString);
+            db.StartPeriod(DateTime.Today.AddDays(-40), TestDatabase.User);
+            db.StartPeriod(DateTime.Today.AddDays(-10), TestDatabase.User);
+
+            db.DeleteOldEntries(30);
+
+            Assert.Equal("newer", TestDatabase.Scalar(connectionString, "select group_concat(window_caption) from JournalEntries"));
+            Assert.Equal(DateTime.Today.AddDays(-10).Ticks.ToString(), TestDatabase.Scalar(connectionString, "select group_concat(date_started) from Periods"));
+        }
     }
 }

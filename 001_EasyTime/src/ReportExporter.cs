@@ -14,14 +14,14 @@ namespace EasyTime
     {
         /// <summary>
         /// Writes a header row of the column titles, then every row or only the selected ones, in
-        /// the order shown.
+        /// the order shown. Pictures are left out.
         /// </summary>
         public static void Export(DataGridView grid, string fileName, FileExtensions fileType, ExportOptions options)
         {
             List<DataGridViewColumn> columns = new List<DataGridViewColumn>();
             foreach (DataGridViewColumn column in grid.Columns)
             {
-                if (column.Visible)
+                if (column.Visible && !(column is DataGridViewImageColumn))
                 {
                     columns.Add(column);
                 }

@@ -96,9 +96,9 @@ namespace EasyTime.Net
             UpdateInfo info = null;
             try
             {
-                // Because of the OR, a failed download that was not cancelled still reaches the
-                // Result check; the Result null test keeps it from being parsed.
-                if (e.Error == null  ||  (!e.Cancelled))
+                // Only a download that neither failed nor was cancelled is parsed; a failed one
+                // reaches the listeners with its own error.
+                if (e.Error == null  &&  (!e.Cancelled))
                 {
                     if (e.Result != null)
                     {

@@ -5,6 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using EasyTime.DAL;
+using EasyTime.Net;
 using EasyTime.UI.Controls;
 
 namespace EasyTime.UI {
@@ -28,6 +29,10 @@ namespace EasyTime.UI {
 		private ComboBox reportType;
 		private ComboBox tagBox;
 		private CheckBox onlySelected;
+		private NumericUpDown olderThanInDays;
+		private DataGridViewImageColumn iconColumn;
+		// A transparent picture for the programs with no icon.
+		private static readonly Bitmap noIcon = new Bitmap(1, 1);
 		private DataGridView grid;
 		private Label totalLabel;
 
@@ -76,12 +81,18 @@ namespace EasyTime.UI {
 			onlySelected = new CheckBox();
 			onlySelected.Text = "Only selected records";
 			onlySelected.AutoSize = true;
+			olderThanInDays = new NumericUpDown();
+			olderThanInDays.Width = 60;
+			olderThanInDays.Maximum = 36500;
+			olderThanInDays.Value = 30;
 			FlowLayoutPanel commandPanel = NewPanel(
 				NewLabel("Tag"), tagBox,
 				NewButton("Assign", delegate { AssignTag(); }),
 				NewButton("Clear", delegate { ClearTag(); }),
 				NewButton("Delete", delegate { DeleteTag(); }),
-				NewButton("Export", delegate { Export(); }), onlySelected);
+				NewButton("Export", delegate { Export(); }), onlySelected,
+				NewButton("Delete entries older than", delegate { DeleteOldEntries(); }), olderThanInDays, NewLabel("days"),
+				NewButton("Check for updates", delegate { CheckForUpdates(); }));
 
 			grid = new DataGridView();
 			grid.Dock = DockStyle.Fill;
@@ -91,6 +102,9 @@ namespace EasyTime.UI {
 			grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
 			grid.MultiSelect = true;
 			grid.CellFormatting += Grid_CellFormatting;
+			iconColumn = new DataGridViewImageColumn();
+			iconColumn.HeaderText = "";
+			grid.Columns.Add(iconColumn);
 
 			totalLabel = NewLabel("");
 			totalLabel.Dock = DockStyle.Bottom;
@@ -120,6 +134,7 @@ namespace EasyTime.UI {
 		private static Button NewButton(string text, EventHandler click) {
 			Button button = new Button();
 			button.Text = text;
+			button.AutoSize = true;
 			button.Click += click;
 			return button;
 		}
@@ -159,6 +174,12 @@ namespace EasyTime.UI {
 			}
 
 			grid.DataSource = table;
+			// The icon shows beside the image name, in the reports that have one.
+			iconColumn.Visible = grid.Columns.Contains("image_name");
+			if (iconColumn.Visible) {
+				LoadIcons();
+				iconColumn.DisplayIndex = grid.Columns["image_name"].DisplayIndex;
+			}
 			grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
 			totalLabel.Text = "Total time: " + TimeSpan.FromSeconds(totalTimeInSeconds);
 		}
@@ -167,6 +188,12 @@ namespace EasyTime.UI {
 		/// Shows the tick columns as dates or durations, and the duration in seconds as a duration.
 		/// </summary>
 		private void Grid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e) {
+			if (e.ColumnIndex == iconColumn.Index) {
+				Icon icon;
+				IconsCache.Instance.Icons.TryGetValue(Convert.ToString(grid.Rows[e.RowIndex].Cells["image_name"].Value), out icon);
+				e.Value = icon == null ? noIcon : icon.ToBitmap();
+				return;
+			}
 			if (!(e.Value is long)) {
 				return;
 			}
@@ -202,6 +229,47 @@ namespace EasyTime.UI {
 					ReportExporter.Export(grid, dialog.FileName, (FileExtensions)(dialog.FilterIndex - 1), options);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Caches the icon of each program of the user that is not cached yet; a program with no
+		/// icon is cached as null.
+		/// </summary>
+		private void LoadIcons() {
+			foreach (DataRow row in db.GetApplicationNames(Environment.UserName).Rows) {
+				string imageName = row[0].ToString();
+				if (imageName.Length > 0 && !IconsCache.Instance.Icons.ContainsKey(imageName)) {
+					IconsCache.Instance.Icons[imageName] = IconExtractor.ExtracIconFromFile(imageName, Handle);
+				}
+			}
+		}
+
+		private void DeleteOldEntries() {
+			string question = string.Format("Delete the entries older than {0} days?", olderThanInDays.Value);
+			if (MessageBox.Show(this, question, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) {
+				db.DeleteOldEntries((int)olderThanInDays.Value);
+				ShowReport();
+			}
+		}
+
+		private void CheckForUpdates() {
+			ApplicationUpdateChecker checker = new ApplicationUpdateChecker(Properties.Settings.Default.UpdateUrl, Application.ProductName, Application.ProductVersion);
+			checker.UpdateCheckComplete += UpdateChecker_UpdateCheckComplete;
+			checker.Run();
+		}
+
+		/// <summary>
+		/// Tells the user the error, or the new version and its files, or that the version is current.
+		/// </summary>
+		private void UpdateChecker_UpdateCheckComplete(object sender, UpdateCheckCompleteEventArgs e) {
+			UpdateInfo info = e.UpdateInformation;
+			string message = "This version, " + Application.ProductVersion + ", is current.";
+			if (e.Error != null) {
+				message = "The check for updates failed: " + e.Error.Message;
+			} else if (info != null && info.ApplicationVersion != Application.ProductVersion) {
+				message = string.Format("Version {0} is available. Its files: {1}", info.ApplicationVersion, string.Join(", ", info.AvailableFiles));
+			}
+			MessageBox.Show(this, message, Text);
 		}
 
 		private void LoadTags() {
