@@ -22,17 +22,14 @@ namespace EasyTime
         int periodId;
         string lastImageName;
         string lastCaption;
-        Timer stepTimer = new Timer();
-        Timer minuteTimer = new Timer();
+        Timer timer = new Timer();
+        int seconds;
 
         public Recorder(string connectionString)
         {
             db = new Database(connectionString);
-            stepTimer.Interval = 1000;
-            stepTimer.Tick += delegate { Step(); };
-            // Keeps the ends current, so that a crash loses no more than a minute.
-            minuteTimer.Interval = 60 * 1000;
-            minuteTimer.Tick += delegate { db.IncrementTimeEllapsed(); };
+            timer.Interval = 1000;
+            timer.Tick += delegate { Tick(); };
         }
 
         /// <summary>
@@ -42,8 +39,7 @@ namespace EasyTime
         {
             periodId = db.StartPeriod(DateTime.Now, Environment.UserName);
             Step();
-            stepTimer.Start();
-            minuteTimer.Start();
+            timer.Start();
         }
 
         /// <summary>
@@ -51,9 +47,24 @@ namespace EasyTime
         /// </summary>
         public void Stop()
         {
-            stepTimer.Stop();
-            minuteTimer.Stop();
+            timer.Stop();
             db.EndCurrentPeriod();
+        }
+
+        /// <summary>
+        /// Each second a step, and each minute the ends kept current, so that a crash loses no
+        /// more than a minute. The timer stops while it works, and stays stopped when the work
+        /// fails, so that the error is reported once.
+        /// </summary>
+        private void Tick()
+        {
+            timer.Stop();
+            Step();
+            if (++seconds % 60 == 0)
+            {
+                db.IncrementTimeEllapsed();
+            }
+            timer.Start();
         }
 
         /// <summary>

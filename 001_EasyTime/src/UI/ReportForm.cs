@@ -185,7 +185,8 @@ namespace EasyTime.UI {
 		}
 
 		/// <summary>
-		/// Shows the tick columns as dates or durations, and the duration in seconds as a duration.
+		/// Shows the cached icon of the row's program, the tick columns as dates or durations, and
+		/// the duration in seconds as a duration.
 		/// </summary>
 		private void Grid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e) {
 			if (e.ColumnIndex == iconColumn.Index) {
