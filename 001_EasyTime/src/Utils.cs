@@ -4,7 +4,8 @@ using System.IO;
 namespace EasyTime
 {
     /// <summary>
-    /// Conversions between durations, seconds and ticks.
+    /// The journal database's connection string, and conversions between durations, seconds and
+    /// ticks.
     /// </summary>
     class Utils
     {
