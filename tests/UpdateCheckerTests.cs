@@ -59,7 +59,7 @@ namespace EasyTime.Tests
         [Fact]
         public void ANewerVersionComesWithItsFiles()
         {
-            UpdateCheckCompleteEventArgs e = Check("<update><version>1.1.0.0</version><files>EasyTime.exe;System.Data.SQLite.dll</files></update>");
+            UpdateCheckCompleteEventArgs e = Check("<?xml version=\"1.0\" encoding=\"utf-8\"?><update><version>1.1.0.0</version><files>EasyTime.exe;System.Data.SQLite.dll</files></update>");
 
             Assert.Null(e.Error);
             Assert.Equal("1.1.0.0", e.UpdateInformation.ApplicationVersion);

@@ -169,9 +169,8 @@ namespace EasyTime.Net
             doc.LoadXml(fixedString);
 
 
-            // The first child must be the root element; a leading XML declaration would be taken
-            // as the root instead.
-            XmlNode rootNode = doc.FirstChild;
+            // The root element, whether or not an XML declaration comes before it.
+            XmlNode rootNode = doc.DocumentElement;
             // Version
             XmlNode versionElement = rootNode.FirstChild;
             if (versionElement == null)
