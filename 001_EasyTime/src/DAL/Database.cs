@@ -220,9 +220,9 @@ namespace EasyTime.DAL
                 cmd.CommandType = CommandType.Text;
                 cmd.Connection = connection;
                 connection.Open();
-                // This first query always binds minimumDuration as plain seconds, even in percent
-                // mode, because the percentage can only be computed once this total is known.
-                cmd.Parameters.AddWithValue("@minimumDuration", Utils.SecondsToTicks(minimumDuration));
+                // In percent mode this total is the base of the percentage, so no entry is left out
+                // of it; otherwise minimumDuration is in seconds.
+                cmd.Parameters.AddWithValue("@minimumDuration", Utils.SecondsToTicks(minDurationIsPercent ? 0 : minimumDuration));
                 cmd.Parameters.AddWithValue("@dateFrom", dateFrom.Ticks);
                 cmd.Parameters.AddWithValue("@dateTo", dateTo.Ticks);
                 cmd.Parameters.AddWithValue("@userName", userName);
@@ -251,9 +251,7 @@ namespace EasyTime.DAL
                     cmd.Parameters.Clear();
                     if (minDurationIsPercent)
                     {
-                        // The percent threshold is taken from the total already filtered by the
-                        // raw minimumDuration, so in percent mode the raw value also served as a
-                        // seconds filter for that base.
+                        // The percent threshold is taken from the total of all entries.
                         int minDurationInSeconds = totalTimeInSeconds * minimumDuration / 100;
                         cmd.Parameters.AddWithValue("@minimumDuration", Utils.SecondsToTicks(minDurationInSeconds));
                     }
