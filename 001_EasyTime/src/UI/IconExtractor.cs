@@ -60,18 +60,19 @@ namespace EasyTime.UI
             }
 
             // Index 0 requests the first icon in the file. A zero handle means the file has no
-            // icon, and the method then returns null rather than throwing.
+            // icon, and 1 that it is no executable, library or icon file; the method then returns
+            // null rather than throwing.
             IntPtr hIcon = Win32.ExtractIcon(parentHandle, fileName, 0);
 
             // Check for optimization - if hIcon's handle has zero value return.
-            if (IntPtr.Zero == hIcon)
+            if (IntPtr.Zero == hIcon || new IntPtr(1) == hIcon)
             {
                 return null;
             }
 
-            // The Icon wraps the native handle rather than copying it, so the handle must stay
-            // valid for as long as the icon is used.
-            Icon icon = Icon.FromHandle(hIcon);
+            // The Icon keeps a copy of the native icon, so the extracted handle is destroyed here.
+            Icon icon = (Icon)Icon.FromHandle(hIcon).Clone();
+            Win32.DestroyIcon(hIcon);
 
             return icon;
         }
