@@ -3,6 +3,7 @@ using System.Security.AccessControl;
 using System.IO;
 using System.Security.Policy;
 using System.Security;
+using System.Security.Principal;
 using System.ComponentModel;
 using System.Data.SQLite;
 using System.Configuration.Install;
@@ -30,9 +31,8 @@ namespace PCJournal.Setup.CustomActions {
 			string folder = string.Format(@"{0}\Miamicoder\EasyTime",
 					Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
 
-			// Resolved as a local account or group name when the rule is built; a name that cannot
-			// be resolved throws.
-			string groupName = "users";
+			// The built-in users group under its name on this system, which may be localized.
+			string groupName = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null).Translate(typeof(NTAccount)).Value;
 			string file = Path.Combine(folder, "easytime.sqlite");
 			// Grants the file before the folder, and before the upgrade opens it; GetAccessControl
 			// throws if the database file does not exist yet, which aborts the step.
