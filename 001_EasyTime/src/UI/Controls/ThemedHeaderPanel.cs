@@ -320,6 +320,7 @@ namespace EasyTime.UI.Controls
                 e.Graphics.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
                 e.Graphics.DrawString(_captionText, _captionFont, captionBrush, rect, captionSf);
             }
+            captionSf.Dispose();
 
             //Draw a border on the header if needed
             if (_topBorderColor != Color.Transparent)
