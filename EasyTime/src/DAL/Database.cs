@@ -606,10 +606,10 @@ namespace EasyTime.DAL
             {
                 // Links are deleted before the tag itself, so no JournalEntries_Tags row is left
                 // pointing at a removed tag.
-                const string SQLInsertTagForUser = @"delete from [JournalEntries_Tags] where tag_id = @tagId;
+                const string SQLDeleteTag = @"delete from [JournalEntries_Tags] where tag_id = @tagId;
                                    delete from [Tags] where id = @tagId;";
 
-                cmd.CommandText = SQLInsertTagForUser;
+                cmd.CommandText = SQLDeleteTag;
                 cmd.CommandType = CommandType.Text;
                 cmd.Connection = connection;
                 cmd.Parameters.AddWithValue("@tagId", tagId);
@@ -631,12 +631,12 @@ namespace EasyTime.DAL
             using (SQLiteConnection connection = new SQLiteConnection(connectionString))
             using (SQLiteCommand cmd = new SQLiteCommand())
             {
-                const string SQLGetTagForJournalEntry = @"select journal_entry_id
+                const string SQLGetJournalEntriesIdsForTag = @"select journal_entry_id
                                 from JournalEntries_Tags 
                                 where 
                                 tag_id = @tagId";
 
-                cmd.CommandText = SQLGetTagForJournalEntry;
+                cmd.CommandText = SQLGetJournalEntriesIdsForTag;
                 cmd.CommandType = CommandType.Text;
                 cmd.Connection = connection;
                 connection.Open();
@@ -660,10 +660,10 @@ namespace EasyTime.DAL
             using (SQLiteConnection connection = new SQLiteConnection(connectionString))
             using (SQLiteCommand cmd = new SQLiteCommand())
             {
-                const string SQLAssignTagToJournalEntry = @"delete from [JournalEntries_Tags] 
+                const string SQLClearTagOnJournalEntry = @"delete from [JournalEntries_Tags] 
                                 where journal_entry_id = @journalId;";
 
-                cmd.CommandText = SQLAssignTagToJournalEntry;
+                cmd.CommandText = SQLClearTagOnJournalEntry;
                 cmd.CommandType = CommandType.Text;
                 cmd.Connection = connection;
                 cmd.Parameters.AddWithValue("@journalId", journalId);
