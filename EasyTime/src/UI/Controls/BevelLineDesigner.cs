@@ -10,8 +10,7 @@ namespace EasyTime.UI.Controls {
 		/// </summary>
 		public override SelectionRules SelectionRules {
 			get {
-				SelectionRules selectionRules = base.SelectionRules;
-				return selectionRules;
+				return base.SelectionRules;
 			}
 		}
 	}
