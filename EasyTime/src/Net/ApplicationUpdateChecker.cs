@@ -33,47 +33,35 @@ namespace EasyTime.Net
             // inspect InnerException to tell which argument was rejected.
             if (url == null)
             {
-                TypeInitializationException exInner =
-                    new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
+                throw new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
                     new ArgumentNullException("url"));
-                throw exInner;
             }
             if (url.Length == 0)
             {
-                TypeInitializationException exInner =
-                    new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
+                throw new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
                     new ArgumentException("Parameter [url] cannot be empty."));
-                throw exInner;
             }
 
             if (appName == null)
             {
-                TypeInitializationException exInner =
-                    new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
+                throw new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
                     new ArgumentNullException("appName"));
-                throw exInner;
             }
             if (appName.Length == 0)
             {
-                TypeInitializationException exInner =
-                    new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
+                throw new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
                     new ArgumentException("Parameter [appName] cannot be empty."));
-                throw exInner;
             }
 
             if (appVersion == null)
             {
-                TypeInitializationException exInner =
-                    new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
+                throw new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
                     new ArgumentNullException("appVersion"));
-                throw exInner;
             }
             if (appVersion.Length == 0)
             {
-                TypeInitializationException exInner =
-                    new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
+                throw new TypeInitializationException(typeof(ApplicationUpdateChecker).FullName,
                     new ArgumentException("Parameter [appVersion] cannot be empty."));
-                throw exInner;
             }
 
             this.url = url;
@@ -200,11 +188,8 @@ namespace EasyTime.Net
             }
 
 
-            UpdateInfo info = new UpdateInfo(
+            return new UpdateInfo(
                 version, listFiles);
-
-
-            return info;
         }
 
         /// <summary>
